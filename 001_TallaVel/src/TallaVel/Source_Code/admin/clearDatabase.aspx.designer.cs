@@ -1,0 +1,4 @@
+public partial class admin_clearDatabase
+{
+    protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+}

@@ -1,0 +1,133 @@
+namespace Microsoft.VirtualServer.Interop {
+    using System.Reflection;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.InteropServices;
+    
+    
+    [ComImport]
+    [GuidAttribute("DFF3A5A1-A687-475F-B040-5C49CFCF4694")]
+    [DefaultMemberAttribute("Name")]
+    [TypeLibTypeAttribute(((short)(4176)))]
+    public interface IVMVirtualMachine {
+        
+        [DispIdAttribute(1610743817)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        VMTask Startup();
+        
+        [DispIdAttribute(1610743818)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        VMTask TurnOff();
+        
+        [DispIdAttribute(1610743819)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        VMTask Save();
+        
+        [DispIdAttribute(1610743820)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        VMTask Reset();
+        
+        [DispIdAttribute(1610743821)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        void DiscardSavedState();
+        
+        [DispIdAttribute(1610743822)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        void Pause();
+        
+        [DispIdAttribute(1610743823)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        void Resume();
+        
+        [DispIdAttribute(1610743842)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        VMHardDiskConnection AddHardDiskConnection([In()] [MarshalAs(UnmanagedType.BStr)] string hardDiskPath, [In()] [ComAliasName("Microsoft.VirtualServer.Interop.VMDriveBusType")] VMDriveBusType busType, [In()] int busNumber, [In()] int deviceNumber);
+        
+        [DispIdAttribute(1610743843)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        void RemoveHardDiskConnection([In()] [MarshalAs(UnmanagedType.Interface)] VMHardDiskConnection hardDiskConnection);
+        
+        [DispIdAttribute(1610743845)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        VMTask MergeUndoDisks();
+        
+        [DispIdAttribute(1610743846)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        void DiscardUndoDisks();
+        
+        [DispIdAttribute(1610743851)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        VMDVDDrive AddDVDROMDrive([In()] [ComAliasName("Microsoft.VirtualServer.Interop.VMDriveBusType")] VMDriveBusType busType, [In()] int busNumber, [In()] int deviceNumber);
+        
+        [DispIdAttribute(1610743852)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        void RemoveDVDROMDrive([In()] [MarshalAs(UnmanagedType.Interface)] VMDVDDrive dvdDrive);
+        
+        [DispIdAttribute(1610743855)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        VMNetworkAdapter AddNetworkAdapter();
+        
+        [DispIdAttribute(1610743856)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        void RemoveNetworkAdapter([In()] [MarshalAs(UnmanagedType.Interface)] VMNetworkAdapter networkAdapter);
+        
+        [DispIdAttribute(1610743859)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        VMSCSIController AddSCSIController();
+        
+        [DispIdAttribute(1610743860)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        void RemoveSCSIController([In()] [MarshalAs(UnmanagedType.Interface)] VMSCSIController controller);
+        
+        [DispIdAttribute(1610743863)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        void AttachScriptToEvent([In()] [ComAliasName("Microsoft.VirtualServer.Interop.VMEventType")] VMEventType inEventType, [In()] [MarshalAs(UnmanagedType.BStr)] string inCommandLine);
+        
+        [DispIdAttribute(1610743864)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        void RemoveScriptFromEvent([In()] [ComAliasName("Microsoft.VirtualServer.Interop.VMEventType")] VMEventType inEventType);
+        
+        [DispIdAttribute(1610743865)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.BStr)]
+        string FetchScriptByEvent([In()] [ComAliasName("Microsoft.VirtualServer.Interop.VMEventType")] VMEventType inEventType);
+        
+        [DispIdAttribute(1610743879)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        void SetAccountNameAndPassword([In()] [MarshalAs(UnmanagedType.BStr)] string AccountName, [In()] [MarshalAs(UnmanagedType.BStr)] string accountPassword);
+        
+        [DispIdAttribute(1610743881)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Struct)]
+        object GetConfigurationValue([In()] [MarshalAs(UnmanagedType.BStr)] string configurationKey);
+        
+        [DispIdAttribute(1610743882)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        void SetConfigurationValue([In()] [MarshalAs(UnmanagedType.BStr)] string configurationKey, [In()] [MarshalAs(UnmanagedType.Struct)] object configurationValue);
+        
+        [DispIdAttribute(1610743883)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        void RemoveConfigurationValue([In()] [MarshalAs(UnmanagedType.BStr)] string configurationKey);
+        
+        [DispIdAttribute(1610743884)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Struct)]
+        object GetActivationValue([In()] [MarshalAs(UnmanagedType.BStr)] string activationKey);
+        
+        [DispIdAttribute(1610743885)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        void SetActivationValue([In()] [MarshalAs(UnmanagedType.BStr)] string activationKey, [In()] [MarshalAs(UnmanagedType.Struct)] object activationValue);
+        
+        [DispIdAttribute(1610743886)]
+        [MethodImplAttribute(MethodImplOptions.InternalCall)]
+        void RemoveActivationValue([In()] [MarshalAs(UnmanagedType.BStr)] string activationKey);
+    }
+}
