@@ -179,7 +179,6 @@ namespace Microsoft.VirtualServer.Interop
 
 		public void Dispose()
 		{
-			Finalize();
 			GC.SuppressFinalize(this);
 		}
 	}
@@ -355,7 +354,6 @@ namespace Microsoft.VirtualServer.Interop
 
 		public void Dispose()
 		{
-			Finalize();
 			GC.SuppressFinalize(this);
 		}
 	}
@@ -670,7 +668,6 @@ namespace Microsoft.VirtualServer.Interop
 
 		public void Dispose()
 		{
-			Finalize();
 			GC.SuppressFinalize(this);
 		}
 	}

@@ -9,6 +9,13 @@ namespace Microsoft.VirtualServer.Interop {
   [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(4176)))]
   public interface IVMHardDisk {
     
+    [System.Runtime.InteropServices.DispIdAttribute(1610743812)]
+    string File {
+      [System.Runtime.InteropServices.DispIdAttribute(1610743812)]
+      [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)]
+      get;
+    }
+    
     [System.Runtime.InteropServices.DispIdAttribute(1610743808)]
     [return: System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)]
     Microsoft.VirtualServer.Interop.VMTask Merge();

@@ -8,6 +8,18 @@ namespace Microsoft.VirtualServer.Interop {
   [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(4176)))]
   public interface IVMHostInfo {
     
+    [System.Runtime.InteropServices.DispIdAttribute(1610743827)]
+    object NetworkAddresses {
+      [System.Runtime.InteropServices.DispIdAttribute(1610743827)]
+      get;
+    }
+    
+    [System.Runtime.InteropServices.DispIdAttribute(1610743837)]
+    object HostDrives {
+      [System.Runtime.InteropServices.DispIdAttribute(1610743837)]
+      get;
+    }
+    
     [System.Runtime.InteropServices.DispIdAttribute(1610743830)]
     bool IsHostDriveMounted([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string HostDriveIdentifier);
     

@@ -10,6 +10,132 @@ namespace Microsoft.VirtualServer.Interop {
     [TypeLibTypeAttribute(((short)(4176)))]
     public interface IVMVirtualMachine {
         
+        [DispIdAttribute(1610743808)]
+        string Name {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743808)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+        }
+        
+        [DispIdAttribute(1610743809)]
+        string ConfigID {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743809)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+        }
+        
+        [DispIdAttribute(1610743810)]
+        string File {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743810)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+        }
+        
+        [ComAliasNameAttribute("Microsoft.VirtualServer.Interop.VMVMState")]
+        [DispIdAttribute(1610743811)]
+        VMVMState State {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743811)]
+            [return: ComAliasNameAttribute("Microsoft.VirtualServer.Interop.VMVMState")]
+            get;
+        }
+        
+        [DispIdAttribute(1610743812)]
+        string Notes {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743812)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743812)]
+            [param: In()]
+            [param: MarshalAs(UnmanagedType.BStr)]
+            set;
+        }
+        
+        [DispIdAttribute(1610743813)]
+        int Memory {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743813)]
+            get;
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743813)]
+            [param: In()]
+            set;
+        }
+        
+        [DispIdAttribute(1610743814)]
+        bool Undoable {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743814)]
+            get;
+        }
+        
+        [ComAliasNameAttribute("Microsoft.VirtualServer.Interop.VMUndoAction")]
+        [DispIdAttribute(1610743815)]
+        VMUndoAction UndoAction {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743815)]
+            [return: ComAliasNameAttribute("Microsoft.VirtualServer.Interop.VMUndoAction")]
+            get;
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743815)]
+            [param: In()]
+            [param: ComAliasNameAttribute("Microsoft.VirtualServer.Interop.VMUndoAction")]
+            set;
+        }
+        
+        [DispIdAttribute(1610743832)]
+        VMAccountant Accountant {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743832)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+        
+        [DispIdAttribute(1610743833)]
+        VMGuestOS GuestOS {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743833)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+        
+        [DispIdAttribute(1610743834)]
+        VMDisplay Display {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743834)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+        
+        [DispIdAttribute(1610743841)]
+        IVMHardDiskConnectionCollection HardDiskConnections {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743841)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+        
+        [DispIdAttribute(1610743850)]
+        IVMDVDDriveCollection DVDROMDrives {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743850)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+        
+        [DispIdAttribute(1610743854)]
+        IVMNetworkAdapterCollection NetworkAdapters {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743854)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+        
         [DispIdAttribute(1610743817)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         [return: MarshalAs(UnmanagedType.Interface)]

@@ -8,6 +8,14 @@ namespace Microsoft.VirtualServer.Interop {
     [TypeLibTypeAttribute(((short)(4176)))]
     public interface IVMVirtualNetwork {
         
+        [DispIdAttribute(1610743809)]
+        string Name {
+            [MethodImplAttribute(MethodImplOptions.InternalCall)]
+            [DispIdAttribute(1610743809)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+        }
+        
         [DispIdAttribute(1610743808)]
         [TypeLibFuncAttribute(((short)(65)))]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]

@@ -4,6 +4,24 @@ using System.Runtime.InteropServices;
 namespace Microsoft.VirtualServer.Interop {
 	[ComImport, Guid("D1E64C50-A25D-450F-BE0B-9CA5A354CFF4"), TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
 	public interface IVMVirtualServer {
+		[DispId(0x60020002)]
+		string Version { [return: MarshalAs(UnmanagedType.BStr)] get; }
+		[DispId(0x60020003)]
+		VMHostInfo HostInfo { [return: MarshalAs(UnmanagedType.Interface)] get; }
+		[DispId(0x60020009)]
+		IVMVirtualMachineCollection VirtualMachines { [return: MarshalAs(UnmanagedType.Interface)] get; }
+		[DispId(0x6002000f)]
+		IVMVirtualNetworkCollection VirtualNetworks { [return: MarshalAs(UnmanagedType.Interface)] get; }
+		[DispId(0x60020010)]
+		IVMTaskCollection Tasks { [return: MarshalAs(UnmanagedType.Interface)] get; }
+		[DispId(0x60020011)]
+		string DefaultVMConfigurationPath { [return: MarshalAs(UnmanagedType.BStr)] get; [param: In, MarshalAs(UnmanagedType.BStr)] set; }
+		[DispId(0x6002001a)]
+		bool VSScriptsEnabled { get; [param: In] set; }
+		[DispId(0x6002001b)]
+		bool VMScriptsEnabled { get; [param: In] set; }
+		[DispId(0x60020025)]
+		bool VMRCEnabled { get; [param: In] set; }
 		[DispId(0x60020001)]
 		uint QueryLocale([In, MarshalAs(UnmanagedType.BStr)] string inLanguage);
 		[DispId(0x60020004)]

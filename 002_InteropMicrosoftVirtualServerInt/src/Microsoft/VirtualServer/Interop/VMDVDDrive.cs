@@ -11,6 +11,8 @@ namespace Microsoft.VirtualServer.Interop {
 	[ComImport, ComSourceInterfaces("Microsoft.VirtualServer.Interop.IVMDVDDriveEvents\0\0"), Guid("DDF33EB6-AD8D-401D-A6DA-D270775DA855"), ClassInterface(ClassInterfaceType.None)] public class VMDVDDriveClass : IVMDVDDrive, VMDVDDrive, IVMDVDDriveEvents_Event {
 		[DispId(0x60020000)]
 		public virtual extern void SetBusLocation([In, ComAliasName("Microsoft.VirtualServer.Interop.VMDriveBusType")] VMDriveBusType busType, [In] int busNumber, [In] int deviceNumber);
+		[DispId(0x60020003)]
+		public virtual extern VMDVDDriveAttachmentType Attachment { [return: ComAliasName("Microsoft.VirtualServer.Interop.VMDVDDriveAttachmentType")] get; }
 		[DispId(0x60020004)]
 		public virtual extern void AttachImage([In, MarshalAs(UnmanagedType.BStr)] string imagePath);
 		[DispId(0x60020005)]
@@ -19,6 +21,10 @@ namespace Microsoft.VirtualServer.Interop {
 		public virtual extern void AttachHostDrive([In, MarshalAs(UnmanagedType.BStr)] string driveLetter);
 		[DispId(0x60020008)]
 		public virtual extern void ReleaseHostDrive();
+		public virtual extern void add_OnMediaInsert(IVMDVDDriveEvents_OnMediaInsertEventHandler handler);
+		public virtual extern void remove_OnMediaInsert(IVMDVDDriveEvents_OnMediaInsertEventHandler handler);
+		public virtual extern void add_OnMediaEject(IVMDVDDriveEvents_OnMediaEjectEventHandler handler);
+		public virtual extern void remove_OnMediaEject(IVMDVDDriveEvents_OnMediaEjectEventHandler handler);
 	}
 
 	[Guid("D46FCD9C-FB70-4B52-BB30-8324722C9674")] public enum VMDVDDriveEvent {

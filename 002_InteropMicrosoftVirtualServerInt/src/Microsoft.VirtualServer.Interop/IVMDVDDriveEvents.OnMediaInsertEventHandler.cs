@@ -1,0 +1,7 @@
+namespace Microsoft.VirtualServer.Interop {
+    using System.Runtime.InteropServices;
+    
+    
+    [ComVisibleAttribute(false)]
+    public delegate void IVMDVDDriveEvents_OnMediaInsertEventHandler([In()] [MarshalAs(UnmanagedType.BStr)] string isoFileName);
+}
