@@ -258,7 +258,7 @@ public class DefaultMaster : System.Web.UI.MasterPage
 		AjaxPro.Utility.RegisterTypeForAjax(typeof(TaskInfo));
 		AjaxPro.Utility.RegisterTypeForAjax(typeof(PingResponse));
 		AjaxPro.Utility.RegisterTypeForAjax(typeof(PingResponseList));
-		AjaxPro.Utility.RegisterTypeForAjax(typeof(servers_Configuration));
+		AjaxPro.Utility.RegisterTypeForAjax(typeof(machines_Configuration));
 
 		Data.PushCommand(new WorkerCommand(WorkerCommandCode.DiscoverServers, ""));
 	}
@@ -397,13 +397,13 @@ public class DefaultMaster : System.Web.UI.MasterPage
 		string MachineClass = "hyperOnSmall";
 		MachineClass = "hyper" + Data.MachineStateToString( Machine.State ).Replace(" ", "") + "Small";
 		MenuItem[] MachineMenu; 
-		bool HaveVMRC = ( Machine.State == VMVMState.VMVMState_Running || Machine.State == VMVMState.VMVMState_Saved || Machine.State == VMVMState.VMVMState_Paused );
+		bool HaveVMRC = ( Machine.State == VMVMState.vmVMState_Running || Machine.State == VMVMState.vmVMState_Saved || Machine.State == VMVMState.vmVMState_Paused );
 		string FormattedNotes;
 		if ( Machine.Notes.Length > 300 ) FormattedNotes = Machine.Notes.Substring( 0, 300 ) + "...";
 		else FormattedNotes = Machine.Notes;
 		FormattedNotes = this.Context.Server.HtmlEncode(FormattedNotes);
 		string OnClick;
-		if ( Machine.State == VMVMState.VMVMState_Running )
+		if ( Machine.State == VMVMState.vmVMState_Running )
 		{
 			OnClick  = "remoteControl( '" + Machine.Server.Name + "', '" + Machine.ConfigID + "', '" + Machine.Name + "' )";
 		}
@@ -582,19 +582,19 @@ public class DefaultMaster : System.Web.UI.MasterPage
 			try
 			{
 				IVMVirtualServer Server = Data.GetServerConnection( ServerName );
-				SetServerScript( Server, VMEventType.VM_VirtualServerStarted, VirtualServerStarted );
-				SetServerScript( Server, VMEventType.VM_VirtualServerStarted, VirtualServerStarted );
-				SetServerScript( Server, VMEventType.VM_VirtualServerStopped, VirtualServerStopped );
-				SetServerScript( Server, VMEventType.VM_VirtualMachineLaunched, VirtualMachineLaunched );
-				SetServerScript( Server, VMEventType.VM_VirtualMachineStateRestored, VirtualMachineStateRestored );
-				SetServerScript( Server, VMEventType.VM_VirtualMachineStateSaved, VirtualMachineStateSaved );
-				SetServerScript( Server, VMEventType.VM_VirtualMachineTurnedOff, VirtualMachineTurnedOff );
-				SetServerScript( Server, VMEventType.VM_VirtualMachineTurnedOffByGuest, VirtualMachineTurnedOffByGuest );
-				SetServerScript( Server, VMEventType.VM_VirtualMachineReset, VirtualMachineReset );
-				SetServerScript( Server, VMEventType.VM_VirtualMachineNoHeartbeat, VirtualMachineNoHeartbeat );
-				SetServerScript( Server, VMEventType.VM_VirtualMachineProcessorError, VirtualMachineProcessorError );
-				SetServerScript( Server, VMEventType.VM_VirtualMachineHostDiskSpaceWarning, VirtualMachineHostDiskSpaceWarning );
-				SetServerScript( Server, VMEventType.VM_VirtualMachineHostDiskSpaceError, VirtualMachineHostDiskSpaceError );
+				SetServerScript( Server, VMEventType.vmEvent_VirtualServerStarted, VirtualServerStarted );
+				SetServerScript( Server, VMEventType.vmEvent_VirtualServerStarted, VirtualServerStarted );
+				SetServerScript( Server, VMEventType.vmEvent_VirtualServerStopped, VirtualServerStopped );
+				SetServerScript( Server, VMEventType.vmEvent_VirtualMachineLaunched, VirtualMachineLaunched );
+				SetServerScript( Server, VMEventType.vmEvent_VirtualMachineStateRestored, VirtualMachineStateRestored );
+				SetServerScript( Server, VMEventType.vmEvent_VirtualMachineStateSaved, VirtualMachineStateSaved );
+				SetServerScript( Server, VMEventType.vmEvent_VirtualMachineTurnedOff, VirtualMachineTurnedOff );
+				SetServerScript( Server, VMEventType.vmEvent_VirtualMachineTurnedOffByGuest, VirtualMachineTurnedOffByGuest );
+				SetServerScript( Server, VMEventType.vmEvent_VirtualMachineReset, VirtualMachineReset );
+				SetServerScript( Server, VMEventType.vmEvent_VirtualMachineNoHeartbeat, VirtualMachineNoHeartbeat );
+				SetServerScript( Server, VMEventType.vmEvent_VirtualMachineProcessorError, VirtualMachineProcessorError );
+				SetServerScript( Server, VMEventType.vmEvent_VirtualMachineHostDiskSpaceWarning, VirtualMachineHostDiskSpaceWarning );
+				SetServerScript( Server, VMEventType.vmEvent_VirtualMachineHostDiskSpaceError, VirtualMachineHostDiskSpaceError );
 			}
 			finally
 			{

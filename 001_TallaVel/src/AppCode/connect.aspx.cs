@@ -37,7 +37,7 @@ public class Connect : System.Web.UI.Page
                     VPath = VPath.Substring( 0, index );
 
                 // Get the physical path to the virtual server application
-                string PPath = Path.GetFullPath( System.Web.HttpContext.Current.Request.ServerVariables[ "APPL_PHYSICAL_PATH" ] + @"..\" );
+                string PPath = Path.GetFullPath( System.Web.HttpContext.Current.Request.ServerVariables[ "APPL_PHYSICAL_PATH" ] + ".." + Path.DirectorySeparatorChar );
 
                 // URL path, physical file path
                 Data.VirtualPath = VPath;

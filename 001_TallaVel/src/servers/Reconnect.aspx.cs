@@ -33,8 +33,8 @@ public class servers_Reconnect : Page
 
       Data.PushCommand(new WorkerCommand(WorkerCommandCode.DiscoverServer, ServerName));
 
-      btnReconnect.Attributes["OnClick"] = "reconnectServerClick( '" + ServerName + "' ); return false;";
-      btnDelete.Attributes["OnClick"] = "deleteServerClick( '" + ServerName + "' ); return false;";
+      btnReconnect.OnClick = "reconnectServerClick( '" + ServerName + "' ); return false;";
+      btnDelete.OnClick = "deleteServerClick( '" + ServerName + "' ); return false;";
 
 		spnServerName.InnerHtml = ServerName;
 		

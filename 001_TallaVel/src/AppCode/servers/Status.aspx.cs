@@ -45,7 +45,7 @@ public class servers_Status : System.Web.UI.Page
                 string hbText = "Not running";
                 string memText = "Not running";
 
-                if ( Machine.State == Microsoft.VirtualServer.Interop.VMVMState.VMVMState_Running )
+                if ( Machine.State == Microsoft.VirtualServer.Interop.VMVMState.vmVMState_Running )
                 {
                     cpuText = Data.GetServerCounterHTML( ServerName, "VM_" + Machine.ConfigID + "_CPU", GraphSize.Small );
                     hbText = Data.GetServerCounterHTML( ServerName, "VM_" + Machine.ConfigID + "_HB", GraphSize.Small );
@@ -106,7 +106,7 @@ public class servers_Status : System.Web.UI.Page
                                      "<tr class='head'><td>Type</td><td>Date / Time</td><td>Message</td></tr>";
             for ( int i = Events.Count - 1; i >= 0; i-- )
             {
-                EventEntry Event = Events[ i ] as EventEntry;
+                Hyper.TallaVel.EventEntry Event = Events[ i ] as Hyper.TallaVel.EventEntry;
 
                 string imgName = "success24.png";
                 switch ( Event.EntryType )

@@ -32,7 +32,7 @@ public partial class servers_GlobalSettings : System.Web.UI.Page
             foreach( string Dir in LibDirs )
             {
                 string state = "Incomplete";
-                if( File.Exists( Dir + "\\info.xml" ) )
+                if( File.Exists( Path.Combine( Dir, "info.xml" ) ) )
                     state = "Ready";
 
                 output +=

@@ -13,5 +13,6 @@ namespace Hyper.TallaVel
 		UpdateMenu = 5,
 		AddServers = 6,
 		ConfirmAddServer = 7,
+		UpdateWindow = 8,
 	}
 }

@@ -40,7 +40,7 @@ namespace Hyper
 			if (Connection == null)
 			{
 				Connection = new OleDbConnection(
-					"Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + Hyper.TallaVel.Data.PhysicalPath + @"database\TallaVel.mdb"
+					"Provider=Microsoft.Jet.OLEDB.4.0; Data Source=" + Hyper.TallaVel.Data.PhysicalPath + "database" + System.IO.Path.DirectorySeparatorChar + "TallaVel.mdb"
 				);
 			}
 

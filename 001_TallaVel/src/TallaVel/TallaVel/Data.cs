@@ -23,7 +23,6 @@ using System.Text;
 
 using System.Runtime.InteropServices;
 
-using Hyper.TallaVel.Scripts;
 
 using Microsoft.VirtualServer.Interop;
 
@@ -527,7 +526,7 @@ namespace Hyper.TallaVel {
 			if ( Settings == null ) 
 				throw new Exception( "Config section 'tallaVel/hyperSettings' not found" );
 
-			Log.Dir = HostingEnvironment.ApplicationPhysicalPath + @"..\logs";
+			Log.Dir = HostingEnvironment.ApplicationPhysicalPath + ".." + Path.DirectorySeparatorChar + "logs";
 			Log.Level = Settings.Log.Level;
 			Log.Enabled = true;
 			Log.Add( "config loaded" );
@@ -557,7 +556,7 @@ namespace Hyper.TallaVel {
 		private static WorkerCommand PopCommand() {
 			lock ( WorkerCommands ) {
 				if ( WorkerCommands.Count > 0 ) {
-					for ( WorkerCommandPriority priority = WorkerCommandPriority.High; priority >= WorkerCommandPriority.Low; priority-- ) {
+					for ( WorkerCommandPriority priority = WorkerCommandPriority.High; priority >= WorkerCommandPriority.Idle; priority-- ) {
 						foreach ( WorkerCommand Command in WorkerCommands ) {
 							if ( Command.Priority == priority ) {
 								WorkerCommands.Remove( Command );
@@ -827,8 +826,8 @@ namespace Hyper.TallaVel {
 		private static void DeleteLibraryImage( WorkerCommand Command ) {
 			Log.Add( "DeleteLibraryImage: " + Command.ServerName );
 
-			Directory.Delete( GlobalSettings.LibPath + "\\" +
-				Path.GetFileName( Command.ServerName ), true );
+			Directory.Delete( Path.Combine( GlobalSettings.LibPath,
+				Path.GetFileName( Command.ServerName ) ), true );
 		}
 
 		private static void CreateLibraryImage( WorkerCommand Command ) {
@@ -879,7 +878,7 @@ namespace Hyper.TallaVel {
 
 				string path = null;
 				if ( Path.GetFileName( Info.MachineName ) == Info.MachineName ) {
-					path = Server.DefaultVMConfigurationPath + Path.GetFileNameWithoutExtension( Info.MachineName ) + @"\";
+					path = Server.DefaultVMConfigurationPath + Path.GetFileNameWithoutExtension( Info.MachineName ) + Path.DirectorySeparatorChar;
 					Log.Add( "using default configuration path: " + path );
 				} else {
 					Log.Add( "machine name includes path" );
@@ -888,10 +887,10 @@ namespace Hyper.TallaVel {
 				IVMVirtualMachine NewMachine = Server.CreateVirtualMachine( Info.MachineName, path );
 
 				Log.Add( "creating disk" );
-				string DiskFileName = Path.GetDirectoryName( NewMachine.File ) + "\\" + Path.GetFileNameWithoutExtension( Info.MachineName ) + ".vhd";
+				string DiskFileName = Path.Combine( Path.GetDirectoryName( NewMachine.File ), Path.GetFileNameWithoutExtension( Info.MachineName ) + ".vhd" );
 				Log.Add( "file name: " + DiskFileName );
 
-				IVMTask task = Server.CreateDynamicVirtualHardDisk( DiskFileName, Info.DiskSize * 1024 );
+				IVMTask2 task = Server.CreateDynamicVirtualHardDisk( DiskFileName, Info.DiskSize * 1024 );
 				
 				while ( !task.IsComplete ) {
 					Log.Add( "waiting for hard disk.." );
@@ -1878,7 +1877,10 @@ namespace Hyper.TallaVel {
 					}
 
 					InitVS initVS = new InitVS();
-					connection = new ServerConnection( host, initVS.GetVMVirtualServerClass( host ) );
+					if ( host.Equals( "localhost", StringComparison.OrdinalIgnoreCase ) || host.Equals( Environment.MachineName, StringComparison.OrdinalIgnoreCase ) )
+						connection = new ServerConnection( host, initVS.GetVMVirtualServerClass() );
+					else
+						connection = new ServerConnection( host, initVS.GetVMVirtualServerClass( host ) );
 					Log.Add( "connected" );
 
 					if ( Server != null ) {
@@ -1971,7 +1973,7 @@ namespace Hyper.TallaVel {
 				else 
 					Machines = null;
 
-				foreach ( IVMTask Task in Tasks ) {
+				foreach ( IVMTask2 Task in Tasks ) {
 					string Description = Task.Description;
 
 					// Replacing characters that aren't supported by the scripting engine
@@ -3148,7 +3150,7 @@ namespace Hyper.TallaVel {
 			int width;
 			int height;
 
-			if ( Size == GraphSize.Large ) {
+			if ( Size == GraphSize.Big ) {
 				width = Data.BigGraphWidth;
 				height = Data.BigGraphHeight;
 			} else {

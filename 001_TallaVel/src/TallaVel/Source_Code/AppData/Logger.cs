@@ -44,7 +44,7 @@ namespace Hyper
                     LastCleanDate = Time;
                 }
 
-                string filename = Log.Dir + "\\" + String.Format("{0:yyyy}-{0:MM}-{0:dd}.log", Time);
+                string filename = Path.Combine(Log.Dir, String.Format("{0:yyyy}-{0:MM}-{0:dd}.log", Time));
                 StreamWriter stream = new StreamWriter(filename, true, ASCIIEncoding.ASCII);
 
                 string ThreadName;

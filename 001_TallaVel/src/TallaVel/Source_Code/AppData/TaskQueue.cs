@@ -101,7 +101,7 @@ namespace Hyper.TallaVel
 				Log.Add( "connecting to machine" );
 				IVMVirtualMachine VM = Data.GetServerMachine( Server, Command.ConfigID );
 
-				string LibImageFolder = Data.GlobalSettings.LibPath + "\\" + VM.Name;
+				string LibImageFolder = Path.Combine( Data.GlobalSettings.LibPath, VM.Name );
 				Log.Add( "image path: " + LibImageFolder );
 
 				// Creating library folder
@@ -114,7 +114,7 @@ namespace Hyper.TallaVel
 				// Copying .vmc file
 				Log.Add( "copying config" );
 				string VMCName = Path.GetFileNameWithoutExtension( VM.File );
-				File.Copy( VM.File, LibImageFolder + "\\" + VM.Name + ".vmc" );
+				File.Copy( VM.File, Path.Combine( LibImageFolder, VM.Name + ".vmc" ) );
 
 
 				// Copying VHD files
@@ -124,13 +124,13 @@ namespace Hyper.TallaVel
 					Log.Add( "copying hard disk: " + Con.HardDisk.File );
 					FileUtilities.CopyFile(
 						new System.IO.FileInfo( Con.HardDisk.File ),
-						new System.IO.FileInfo( LibImageFolder + "\\" + Path.GetFileName( Con.HardDisk.File ) ),
+						new System.IO.FileInfo( Path.Combine( LibImageFolder, Path.GetFileName( Con.HardDisk.File ) ) ),
 						CopyFileOptions.All,
 						new CopyFileCallback( CopyFileCallback ) );
 				}
 
 				Log.Add( "saving info" );
-				File.WriteAllText( LibImageFolder + "\\info.xml", "test" );
+				File.WriteAllText( Path.Combine( LibImageFolder, "info.xml" ), "test" );
 			}
 			catch( Exception e )
 			{

@@ -1,0 +1,4 @@
+namespace TallaVel.controls
+{
+    public class DialogButton : controls_FormButton { }
+}
