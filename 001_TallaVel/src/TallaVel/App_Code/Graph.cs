@@ -41,6 +41,9 @@ namespace Hyper.TallaVel
 		public Int32                    Scale;
 		public GraphMode                Mode;
 
+		// libgdiplus draws text on one thread at a time only
+		internal static readonly Object TextLock = new Object();
+
 		public Graph()
 		{
 			History = new int[60];
@@ -328,6 +331,8 @@ namespace Hyper.TallaVel
 			// Calculate the center of the drawing area.
 			//
 
+			lock (TextLock)
+			{
 			Font ArialFont = new Font( "Arial", 10 );
 				
 			SizeF StringSize = outputGraphics.MeasureString( "Not Available", ArialFont );
@@ -341,6 +346,7 @@ namespace Hyper.TallaVel
 					(Height - Convert.ToInt32( StringSize.Height )) / 2
 				)
 			);
+			}
 
 			return outputBitmap;
 		}

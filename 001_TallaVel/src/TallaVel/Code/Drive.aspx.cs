@@ -34,7 +34,8 @@ public class Drive : System.Web.UI.Page
          Graphics g = Graphics.FromImage (image);
          g.TextRenderingHint = TextRenderingHint.AntiAlias;
          g.SmoothingMode = SmoothingMode.AntiAlias;
-         g.DrawString( "N/A", new System.Drawing.Font("Arial",10),new System.Drawing.SolidBrush(System.Drawing.Color.Black),new System.Drawing.Point(0,0));
+         lock (Graph.TextLock)
+            g.DrawString( "N/A", new System.Drawing.Font("Arial",10),new System.Drawing.SolidBrush(System.Drawing.Color.Black),new System.Drawing.Point(0,0));
 		}
       else
       {
