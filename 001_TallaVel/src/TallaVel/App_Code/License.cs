@@ -101,6 +101,12 @@ namespace Hyper.TallaVel
 			if (!Parsed)
 				return false;
 
+			if (LicenseExpirationDate < DateTime.Today)
+			{
+				Error = "License expired on " + LicenseExpirationDate.ToShortDateString();
+				return false;
+			}
+
 			try
 			{
 				CspParameters Parameters = new CspParameters();
@@ -118,12 +124,6 @@ namespace Hyper.TallaVel
 			catch (CryptographicException e)
 			{
 				Error = "Can't verify license signature: " + e.Message;
-				return false;
-			}
-
-			if (LicenseExpirationDate < DateTime.Today)
-			{
-				Error = "License expired on " + LicenseExpirationDate.ToShortDateString();
 				return false;
 			}
 

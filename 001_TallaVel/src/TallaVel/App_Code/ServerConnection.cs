@@ -30,6 +30,7 @@ namespace Hyper.TallaVel
 		protected Boolean               Stopped = false;
 		protected EventLog              ServerLog = null;
 		protected Int32                 ServerLogCount = 0;
+		protected Boolean               EventsChecked = false;
 
 
 		/// <summary class="constructor">
@@ -117,6 +118,8 @@ namespace Hyper.TallaVel
 					}
 
 					CountersReady = true;
+
+					Data.UpdateServerTasks(this);
 
 					ReadEvents();
 				}
@@ -251,7 +254,9 @@ namespace Hyper.TallaVel
 		/// </summary>
 		private void ReadEvents()
 		{
-			Boolean Initial = false;
+			// Entries already written when the connection opened are not news
+			Boolean Initial = !EventsChecked;
+			EventsChecked = true;
 
 			if (ServerLog == null)
 			{
@@ -259,7 +264,6 @@ namespace Hyper.TallaVel
 					return;
 
 				ServerLog = new EventLog("Virtual Server", CounterMachine);
-				Initial = true;
 			}
 
 			EventLogEntryCollection Entries = ServerLog.Entries;

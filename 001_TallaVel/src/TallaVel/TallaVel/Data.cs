@@ -1137,7 +1137,7 @@ namespace Hyper.TallaVel {
 					Log.Add( "creating new view" );
 
 					// New view
-					if ( View != null ) {
+					if ( Views[ Settings.Name ] != null ) {
 
 						Log.Add( "view with name '" + Settings.Name + "' already exists" );
 
