@@ -58,7 +58,7 @@ export LD_LIBRARY_PATH=$run/lib${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}
 
 fastcgi-mono-server4 /applications=/:$webroot/ /socket=tcp:127.0.0.1:$fastcgi_port > "$run/fastcgi.log" 2>&1 &
 fastcgi_pid=$!
-nginx -c "$run/nginx.conf" -p "$run" -g "daemon off;" &
+nginx -c "$run/nginx.conf" -p "$run" -e "$run/nginx-error.log" -g "daemon off;" &
 nginx_pid=$!
 stop() {
 	kill "$nginx_pid" "$fastcgi_pid" 2>/dev/null || true

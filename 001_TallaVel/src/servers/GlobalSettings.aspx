@@ -20,6 +20,8 @@
 <h3>Library folder</h3>
 <textarea id="LibPath" runat="server" rows="1" cols="60"></textarea>
 <asp:Literal ID="LibImages" runat="server" />
+<h3>Database</h3>
+<a href="#" onclick="clearDatabaseClick(); return false;">Clear database</a>
 </asp:Content>
 <asp:Content ContentPlaceHolderID="cphButtons" runat="server">
 <tv:FormButton ID="saveSettingsButton" runat="server" Caption="Save" OnClick="saveGlobalSettingsClick()" />

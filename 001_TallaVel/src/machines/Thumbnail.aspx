@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="machines_Thumbnail" %>
