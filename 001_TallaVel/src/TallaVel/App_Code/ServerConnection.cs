@@ -43,10 +43,7 @@ namespace Hyper.TallaVel
 			this.Host = Host;
 			this.Connection = Connection;
 
-			if (Host.Equals("localhost", StringComparison.OrdinalIgnoreCase) || Host.Equals(Environment.MachineName, StringComparison.OrdinalIgnoreCase))
-				CounterMachine = ".";
-			else
-				CounterMachine = Host;
+			CounterMachine = IsLocal(Host) ? "." : Host;
 
 			if (Data.Settings.ServerEventsEnabled)
 			{
@@ -57,6 +54,15 @@ namespace Hyper.TallaVel
 			Recorder = new Thread(new ThreadStart(Recorder_DoWork));
 			Recorder.IsBackground = true;
 			Recorder.Start();
+		}
+
+
+		/// <summary class="method">
+		/// True when the host name is this machine's.
+		/// </summary>
+		public static Boolean IsLocal(String Host)
+		{
+			return Host.Equals("localhost", StringComparison.OrdinalIgnoreCase) || Host.Equals(Environment.MachineName, StringComparison.OrdinalIgnoreCase);
 		}
 
 

@@ -1877,7 +1877,7 @@ namespace Hyper.TallaVel {
 					}
 
 					InitVS initVS = new InitVS();
-					if ( host.Equals( "localhost", StringComparison.OrdinalIgnoreCase ) || host.Equals( Environment.MachineName, StringComparison.OrdinalIgnoreCase ) )
+					if ( ServerConnection.IsLocal( host ) )
 						connection = new ServerConnection( host, initVS.GetVMVirtualServerClass() );
 					else
 						connection = new ServerConnection( host, initVS.GetVMVirtualServerClass( host ) );
