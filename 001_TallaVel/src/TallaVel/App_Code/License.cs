@@ -21,8 +21,7 @@ namespace Hyper.TallaVel
 		protected String                Owner = "";
 		protected Int32                 LicensedVMLimit;
 		protected Int32                 LicensedServerLimit;
-		protected String                SignedText;
-		protected Byte[]                Signature;
+		protected String                SignatureError = "";
 
 		/// <summary class="method">
 		/// Number of virtual machines allowed; 0 without a valid license.
@@ -68,11 +67,11 @@ namespace Hyper.TallaVel
 				SupportExpirationDate = DateTime.ParseExact(ReadValue(Root, "SupportExpirationDate"), "yyyy-MM-dd", CultureInfo.InvariantCulture);
 				LicensedVMLimit = Convert.ToInt32(ReadValue(Root, "VMLimit"));
 				LicensedServerLimit = Convert.ToInt32(ReadValue(Root, "ServerLimit"));
-				Signature = Convert.FromBase64String(ReadValue(Root, "Signature"));
+				Byte[] Signature = Convert.FromBase64String(ReadValue(Root, "Signature"));
 
 				// The signature covers the license without its Signature element
 				Root.RemoveChild(Root["Signature"]);
-				SignedText = Root.OuterXml;
+				SignatureError = VerifySignature(Root.OuterXml, Signature);
 
 				Parsed = true;
 				Log.Add("license parsed, owner: " + Owner);
@@ -94,6 +93,30 @@ namespace Hyper.TallaVel
 		}
 
 		/// <summary class="method">
+		/// Returns why the signature of the text is not the vendor's, or "" when it is.
+		/// </summary>
+		private static String VerifySignature(String SignedText, Byte[] Signature)
+		{
+			try
+			{
+				CspParameters Parameters = new CspParameters();
+				Parameters.KeyContainerName = "TallaVel";
+				Parameters.Flags = CspProviderFlags.UseMachineKeyStore | CspProviderFlags.UseExistingKey;
+
+				RSACryptoServiceProvider Key = new RSACryptoServiceProvider(Parameters);
+
+				if (!Key.VerifyData(Encoding.UTF8.GetBytes(SignedText), new SHA1CryptoServiceProvider(), Signature))
+					return "License signature is not valid";
+			}
+			catch (CryptographicException e)
+			{
+				return "Can't verify license signature: " + e.Message;
+			}
+
+			return "";
+		}
+
+		/// <summary class="method">
 		/// True when the license is signed by the vendor and not expired.
 		/// </summary>
 		public Boolean Valid()
@@ -107,28 +130,8 @@ namespace Hyper.TallaVel
 				return false;
 			}
 
-			try
-			{
-				CspParameters Parameters = new CspParameters();
-				Parameters.KeyContainerName = "TallaVel";
-				Parameters.Flags = CspProviderFlags.UseMachineKeyStore | CspProviderFlags.UseExistingKey;
-
-				RSACryptoServiceProvider Key = new RSACryptoServiceProvider(Parameters);
-
-				if (!Key.VerifyData(Encoding.UTF8.GetBytes(SignedText), new SHA1CryptoServiceProvider(), Signature))
-				{
-					Error = "License signature is not valid";
-					return false;
-				}
-			}
-			catch (CryptographicException e)
-			{
-				Error = "Can't verify license signature: " + e.Message;
-				return false;
-			}
-
-			Error = "";
-			return true;
+			Error = SignatureError;
+			return Error == "";
 		}
 
 		/// <summary class="method">
