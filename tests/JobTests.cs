@@ -56,7 +56,14 @@ namespace TallaVel.Tests
 			object[] root = (object[]) Browser.Result("GetMenu", "Parent", "")["SubMenu"];
 			Assert.Single(root);
 			Assert.Equal("Configuration", ((Dictionary<string, object>) root[0])["Code"]);
-			Assert.Equal("serverSmall", Browser.Result("GetServerMenu", "ServerName", Host)["Class"]);
+			Dictionary<string, object> server = Browser.Result("GetServerMenu", "ServerName", Host);
+			Assert.Equal("serverSmall", server["Class"]);
+			Dictionary<string, object> named = null;
+			foreach (Dictionary<string, object> machine in (object[]) server["SubMenu"])
+				if ((string) machine["ConfigID"] == Fixture.Named)
+					named = machine;
+			Assert.Equal("Bob&#39;s R&amp;D", named["Caption"]);
+			Assert.Equal("clickMachineInfo( '" + Host + "', '" + Fixture.Named + "', 'Bob\\u0027s R&D' )", named["OnClick"]);
 			Assert.Contains("Global Settings", Browser.Content("servers/GlobalSettings.aspx"));
 		}
 
@@ -77,6 +84,16 @@ namespace TallaVel.Tests
 			string page = Browser.Content("servers/GlobalSettings.aspx");
 			Assert.Contains(iso2, page);
 			Assert.DoesNotContain("Please specify account", page);
+			string library = Path.Combine(Site.Data, "library");
+			Directory.Move(library, library + ".away");
+			try
+			{
+				Assert.Contains("No images in library", Browser.Content("servers/GlobalSettings.aspx"));
+			}
+			finally
+			{
+				Directory.Move(library + ".away", library);
+			}
 		}
 
 		[Fact]
@@ -126,6 +143,7 @@ namespace TallaVel.Tests
 		{
 			string page = Browser.Content("servers/Status.aspx?ServerName=" + Host);
 			Assert.Contains("<tr class='machine'><td>Running</td>", page);
+			Assert.Contains("<tr class='machine'><td>Bob&#39;s R&amp;D</td>", page);
 			Assert.Contains("Source=VM_" + Fixture.Running + "_CPU", page);
 			Assert.Contains("Source=CPU", page);
 			foreach (string image in new string[] { "servers/Graph.aspx?Source=CPU&ServerName=" + Host + "&Size=Big", "servers/Drive.aspx?ServerName=" + Host + "&Drive=%2F" })
@@ -172,6 +190,8 @@ namespace TallaVel.Tests
 			Browser.WaitFor("Error", "Can't connect to server denied.example");
 			Browser.Command("DeleteServer", "ServerName", "denied.example");
 			Assert.Equal(0L, Site.Count("Server where Name = 'denied.example'"));
+			Browser.Result("DeleteServer", "ServerName", "denied.example");
+			Browser.WaitFor("Error", "Server 'denied.example' not found");
 		}
 
 		[Fact]
@@ -241,6 +261,9 @@ namespace TallaVel.Tests
 			Assert.Contains("<notes>first line\nsecond line</notes>", Site.MachineFile("Notes"));
 			Assert.Equal("first line\nsecond line", Site.Sql("select Notes from VirtualMachine where ConfigID = '" + Fixture.Notes + "'"));
 			Assert.Contains("first line\nsecond line", Browser.Content("machines/Notes.aspx" + Machine(Fixture.Notes)));
+			Browser.Command("SetMachineNotes", "ServerName", Host, "MachineName", Fixture.Notes, "Notes", "RAM < 2 GB & rising");
+			Assert.Contains("RAM &lt; 2 GB &amp; rising", Browser.Content("machines/Notes.aspx" + Machine(Fixture.Notes)));
+			Assert.Contains("RAM &lt; 2 GB &amp; rising", Browser.Content("machines/Info.aspx" + Machine(Fixture.Notes)));
 		}
 
 		[Fact]
@@ -289,12 +312,14 @@ namespace TallaVel.Tests
 		{
 			string running = Site.Sql("select VirtualMachineID from VirtualMachine where ConfigID = '" + Fixture.Running + "'").ToString();
 			string notes = Site.Sql("select VirtualMachineID from VirtualMachine where ConfigID = '" + Fixture.Notes + "'").ToString();
-			Browser.Result("UpdateView", "ViewID", 0, "ViewName", "Web farm", "Machines", running + "," + notes);
-			Assert.Equal("showBusinessViews()", Browser.WaitFor("Message", "VM View 'Web farm' saved.")["Script"]);
-			string id = Site.Sql("select BusinessViewID from BusinessView where Name = 'Web farm'").ToString();
+			Browser.Result("UpdateView", "ViewID", 0, "ViewName", "Web & farm", "Machines", running + "," + notes);
+			Assert.Equal("showBusinessViews()", Browser.WaitFor("Message", "VM View 'Web & farm' saved.")["Script"]);
+			string id = Site.Sql("select BusinessViewID from BusinessView where Name = 'Web & farm'").ToString();
 			Assert.Equal(2L, Site.Count("BusinessViewMachine where BusinessViewID = " + id));
-			Assert.Contains("Web farm", Browser.Content("views/List.aspx"));
-			Assert.Contains("value=" + running + " checked", Browser.Content("views/Edit.aspx?ID=" + id));
+			Assert.Contains(">Web &amp; farm</a>", Browser.Content("views/List.aspx"));
+			string edit = Browser.Content("views/Edit.aspx?ID=" + id);
+			Assert.Contains("value=" + running + " checked", edit);
+			Assert.Contains("> Bob&#39;s R&amp;D</div>", edit);
 			Browser.Result("UpdateView", "ViewID", int.Parse(id), "ViewName", "Farm", "Machines", running);
 			Browser.WaitFor("Message", "VM View 'Farm' saved.");
 			Assert.Equal(1L, Site.Count("BusinessViewMachine where BusinessViewID = " + id));
@@ -307,6 +332,9 @@ namespace TallaVel.Tests
 		public void Job25_LibraryImages()
 		{
 			string folder = Path.Combine(Site.Data, "library/Library");
+			Browser.Result("DeleteLibraryImage", "Image", "");
+			Browser.WaitFor("Error", "Invalid library image name");
+			Assert.True(Directory.Exists(Path.Combine(Site.Data, "library")));
 			Browser.Command("CreateLibraryImage", "ServerName", Host, "ConfigID", Fixture.Library);
 			Assert.True(File.Exists(Path.Combine(folder, "Library.vmc")));
 			Assert.True(File.Exists(Path.Combine(folder, "Library.vhd")));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Security;
 using System.Text;
 using System.Threading;
 using System.Web.Script.Serialization;
@@ -64,9 +65,9 @@ namespace TallaVel.Tests
 			string configID = "{" + Guid.NewGuid().ToString().ToUpper() + "}";
 			string folder = Path.Combine(Machines, name);
 			Directory.CreateDirectory(folder);
-			File.WriteAllText(Path.Combine(folder, name + ".vmc"), "<virtualMachine name=\"" + name + "\" configID=\"" + configID + "\" memory=\"128\" state=\"" + state + "\" " + extra + ">" + devices + "</virtualMachine>");
+			File.WriteAllText(Path.Combine(folder, name + ".vmc"), "<virtualMachine name=\"" + SecurityElement.Escape(name) + "\" configID=\"" + configID + "\" memory=\"128\" state=\"" + state + "\" " + extra + ">" + devices + "</virtualMachine>");
 			File.WriteAllText(Path.Combine(folder, name + ".vhd"), "<virtualHardDisk type=\"dynamic\" maximumSizeMB=\"16\" />");
-			Sql("insert into VirtualMachine(ServerID, Name, State, ConfigID, Notes, Undoable, ISOImage, RAM) values(" + serverID + ", '" + name + "', " +
+			Sql("insert into VirtualMachine(ServerID, Name, State, ConfigID, Notes, Undoable, ISOImage, RAM) values(" + serverID + ", '" + name.Replace("'", "''") + "', " +
 				(int) Enum.Parse(typeof(Microsoft.VirtualServer.Interop.VMVMState), "vmVMState_" + state) + ", '" + configID + "', '', " + (extra.Contains("undoable=\"true\"") ? 1 : 0) + ", '', 128)");
 			return configID;
 		}

@@ -11,7 +11,7 @@ namespace TallaVel.Tests
 	{
 		public readonly Instance Site = new Instance(8090);
 		public readonly long ServerID, RetiredID;
-		public readonly string Power, Notes, Media, NoDrive, Undo, Running, Guest, Library;
+		public readonly string Power, Notes, Media, NoDrive, Undo, Running, Guest, Library, Named;
 
 		public SiteFixture()
 		{
@@ -24,6 +24,7 @@ namespace TallaVel.Tests
 			Running = Site.AddMachine(ServerID, "Running", "Running", "", "");
 			Guest = Site.AddMachine(ServerID, "Guest", "Running", "", "");
 			Library = Site.AddMachine(ServerID, "Library", "TurnedOff", "", "<hardDisk file=\"Library.vhd\" />");
+			Named = Site.AddMachine(ServerID, "Bob's R&D", "TurnedOff", "", "");
 			RetiredID = Site.AddServer("retired.example");
 			Site.Sql("insert into VirtualMachine(ServerID, Name, State, ConfigID, Notes, Undoable, ISOImage, RAM) values(" + RetiredID + ", 'Old', 1, '{OLD}', '', 0, '', 128)");
 			Site.Start();

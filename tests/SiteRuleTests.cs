@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace TallaVel.Tests
@@ -109,8 +110,11 @@ namespace TallaVel.Tests
 		public void ALibraryImageIsNotWrittenOverAnExistingFolder()
 		{
 			Directory.CreateDirectory(Path.Combine(Site.Data, "library/Notes"));
-			Browser.Result("CreateLibraryImage", "ServerName", Host, "ConfigID", Fixture.Notes);
+			string id = (string) Browser.Result("CreateLibraryImage", "ServerName", Host, "ConfigID", Fixture.Notes)["Message"];
 			Browser.WaitFor("Error", "Folder already exists: " + Path.Combine(Site.Data, "library/Notes"));
+			Thread.Sleep(1000);
+			Browser.Ping();
+			Assert.DoesNotContain(Browser.Responses, response => (string) response["Code"] == "CommandComplete" && (string) response["Message"] == id);
 			Assert.Empty(Directory.GetFiles(Path.Combine(Site.Data, "library/Notes")));
 		}
 	}

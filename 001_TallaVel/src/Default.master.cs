@@ -316,7 +316,7 @@ public class DefaultMaster : System.Web.UI.MasterPage
 		MenuItem[] Menu = new MenuItem[ViewsInfo.Count];
 		for (int i = 0; i < ViewsInfo.Count; i++)
 		{
-			Menu[i] = new MenuItem( ViewsInfo[i].Name, "View_" + ViewsInfo[i].BusinessViewID, "", "editBusinessViewClick( " + ViewsInfo[i].BusinessViewID + " )", CreateMachinesMenu("View_" + ViewsInfo[i].BusinessViewID + "_", ViewsInfo[i].Machines)); // edit machine view
+			Menu[i] = new MenuItem( HttpUtility.HtmlEncode(ViewsInfo[i].Name), "View_" + ViewsInfo[i].BusinessViewID, "", "editBusinessViewClick( " + ViewsInfo[i].BusinessViewID + " )", CreateMachinesMenu("View_" + ViewsInfo[i].BusinessViewID + "_", ViewsInfo[i].Machines)); // edit machine view
 		}
 		return(Menu);
 	}
@@ -361,13 +361,13 @@ public class DefaultMaster : System.Web.UI.MasterPage
 				ServerMenu = CreateMachinesMenu("", Server.Machines);
 				break;
 		}
-		Result = new MenuItem(ServerName, "vs_" + Server.ServerID, ServerClass, "showServerStatus( '" + Server.Name + "')", ServerMenu);
+		Result = new MenuItem(HttpUtility.HtmlEncode(ServerName), "vs_" + Server.ServerID, ServerClass, "showServerStatus( '" + HttpUtility.JavaScriptStringEncode(Server.Name) + "')", ServerMenu);
 		Result.ServerName = Server.Name;
 		Result.ServerID = Server.ServerID;
 		if ( ! Data.ServerConnected( Server.Name ) ) 
 		{
 			Result.Class = "Disconnected";
-			Result.OnClick = "disconnectedServerClick( '" + Server.Name + "' )"; // connect server
+			Result.OnClick = "disconnectedServerClick( '" + HttpUtility.JavaScriptStringEncode(Server.Name) + "' )"; // connect server
 		}
 		switch (Server.State)
 		{
@@ -405,11 +405,11 @@ public class DefaultMaster : System.Web.UI.MasterPage
 		string OnClick;
 		if ( Machine.State == VMVMState.vmVMState_Running )
 		{
-			OnClick  = "remoteControl( '" + Machine.Server.Name + "', '" + Machine.ConfigID + "', '" + Machine.Name + "' )";
+			OnClick  = "remoteControl( '" + HttpUtility.JavaScriptStringEncode(Machine.Server.Name) + "', '" + Machine.ConfigID + "', '" + HttpUtility.JavaScriptStringEncode(Machine.Name) + "' )";
 		}
 		else
 		{
-			OnClick = "clickMachineInfo( '" + Machine.Server.Name + "', '" + Machine.ConfigID + "', '" + Machine.Name + "' )";
+			OnClick = "clickMachineInfo( '" + HttpUtility.JavaScriptStringEncode(Machine.Server.Name) + "', '" + Machine.ConfigID + "', '" + HttpUtility.JavaScriptStringEncode(Machine.Name) + "' )";
 		}
 
 		// Create thumbnail menu only if VMRC is available
@@ -428,7 +428,7 @@ public class DefaultMaster : System.Web.UI.MasterPage
 		else MachineMenu = null;
 
 		// Create the machine menu
-		MenuItem Result = new MenuItem( Machine.Name, MenuPrefix + "vm_" + Machine.Server.ServerID + "_" + Machine.MachineID, MachineClass, OnClick, MachineMenu)
+		MenuItem Result = new MenuItem( HttpUtility.HtmlEncode(Machine.Name), MenuPrefix + "vm_" + Machine.Server.ServerID + "_" + Machine.MachineID, MachineClass, OnClick, MachineMenu)
 			{
 				ServerID = Machine.Server.ServerID,
 				MachineID = Machine.MachineID,

@@ -39,19 +39,19 @@ public class machines_Info : Page
          string ServerName = Request.QueryString["Server"];
          string ConfigID = Request.QueryString["ConfigID"];
          
-			this.spnServer.InnerHtml = ServerName;
-			this.divServerName.InnerHtml = "Server: " + ServerName;
+			this.spnServer.InnerHtml = HttpUtility.HtmlEncode(ServerName);
+			this.divServerName.InnerHtml = "Server: " + HttpUtility.HtmlEncode(ServerName);
 		
 			Hyper.TallaVel.VirtualMachine Machine = Data.GetMachineInfo(ServerName, ConfigID);
          
-         spnMachine.InnerHtml = Machine.Name;
+         spnMachine.InnerHtml = HttpUtility.HtmlEncode(Machine.Name);
 			spnState.InnerHtml = Hyper.TallaVel.Data.MachineStateToString( Machine.State );
 
 			if (Machine.Notes == "")
 				divNotes.Visible = false;
 			else
 			{
-				divNotes.InnerHtml = Machine.Notes.Replace( "\n", "<br/>" );
+				divNotes.InnerHtml = HttpUtility.HtmlEncode( Machine.Notes ).Replace( "\n", "<br/>" );
 				divNotes.Visible = true;
 			}
 
@@ -91,7 +91,7 @@ public class machines_Info : Page
 		catch (Exception ex)
 		{
 			Response.Clear();
-			Response.Write( "Error: " + ex.Message );
+			Response.Write( "Error: " + HttpUtility.HtmlEncode( ex.Message ) );
 		}
 	}
 }

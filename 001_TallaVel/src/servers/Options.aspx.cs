@@ -34,7 +34,7 @@ public class servers_Options : Page
 		Hyper.TallaVel.VirtualServer Server = Data.GetServerInfo(ServerName);
       Data.PushCommand(new WorkerCommand(WorkerCommandCode.DiscoverServer, ServerName));
 
-      divServerName.InnerHtml = "Server: " + ServerName;
+      divServerName.InnerHtml = "Server: " + HttpUtility.HtmlEncode(ServerName);
 
       ISOPathContent.Text = Server.ISOPath;
 

@@ -29,14 +29,14 @@ public class servers_Reconnect : Page
 	{
       string ServerName = Request.QueryString["Server"];
 		
-      divServerName.InnerHtml = "Server: " + ServerName;
+      divServerName.InnerHtml = "Server: " + HttpUtility.HtmlEncode(ServerName);
 
       Data.PushCommand(new WorkerCommand(WorkerCommandCode.DiscoverServer, ServerName));
 
-      btnReconnect.OnClick = "reconnectServerClick( '" + ServerName + "' ); return false;";
-      btnDelete.OnClick = "deleteServerClick( '" + ServerName + "' ); return false;";
+      btnReconnect.OnClick = "reconnectServerClick( '" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(ServerName)) + "' ); return false;";
+      btnDelete.OnClick = "deleteServerClick( '" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(ServerName)) + "' ); return false;";
 
-		spnServerName.InnerHtml = ServerName;
+		spnServerName.InnerHtml = HttpUtility.HtmlEncode(ServerName);
 		
       Hyper.TallaVel.VirtualServer Server = Data.GetServerInfo(ServerName);
 

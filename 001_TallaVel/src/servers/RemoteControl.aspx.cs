@@ -26,19 +26,19 @@ public class servers_RemoteControl : Page
       string sMessage;
 
       ServerName = Request.QueryString["ServerName"];
-      divServerName.InnerHtml = ServerName;
+      divServerName.InnerHtml = HttpUtility.HtmlEncode(ServerName);
 
       Data.PushCommand(new WorkerCommand(WorkerCommandCode.DiscoverServer, ServerName));
 
       Server = Data.GetServerInfo(ServerName);
       if (Server.VMRCEnabled == true)
       {
-         sMessage = "VMRC is enabled on server " + ServerName + ". You can remote control machines on this server.";
+         sMessage = "VMRC is enabled on server " + HttpUtility.HtmlEncode(ServerName) + ". You can remote control machines on this server.";
       }
       else
       {
-			sMessage = "VMRC is disabled on server " + ServerName + ". You can't remote control machines on this server.<br/> Enable VMRC to allow connections with virtual machines.";
-			rcButton.OnClick = "enableVMRC( '" + ServerName + "' )";
+			sMessage = "VMRC is disabled on server " + HttpUtility.HtmlEncode(ServerName) + ". You can't remote control machines on this server.<br/> Enable VMRC to allow connections with virtual machines.";
+			rcButton.OnClick = "enableVMRC( '" + HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(ServerName)) + "' )";
 			rcButton.Caption = "Enable VMRC";
       }
 

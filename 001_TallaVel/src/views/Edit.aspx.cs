@@ -50,7 +50,7 @@ public class views_Edit : System.Web.UI.Page
       {
 			if (Server.Machines.Count > 0)
 			{
-				sMachines += "<div class=viewServerRow>" + Server.Name + "</div>"; 
+				sMachines += "<div class=viewServerRow>" + HttpUtility.HtmlEncode(Server.Name) + "</div>"; 
 			}
 			foreach (VirtualMachine Machine in Server.Machines)
          {
@@ -60,7 +60,7 @@ public class views_Edit : System.Web.UI.Page
 					Hyper.Log.Add("view contains machine " + Machine.MachineID);
                sMachines += " checked";
             }
-            sMachines += "> " + Machine.Name + "</div>";
+            sMachines += "> " + HttpUtility.HtmlEncode(Machine.Name) + "</div>";
          }
       }
 

@@ -30,7 +30,7 @@ public class views_List : System.Web.UI.Page
 			foreach( BusinessView View in Views)
 			{
 				sViews += "<tr>";
-				sViews += "<td><a href=# onclick='editBusinessViewClick( " + View.BusinessViewID + " ); return false;'>" + View.Name + "</a></td>";
+				sViews += "<td><a href=# onclick='editBusinessViewClick( " + View.BusinessViewID + " ); return false;'>" + HttpUtility.HtmlEncode(View.Name) + "</a></td>";
 				sViews += "<td><a href=# onclick='deleteBusinessViewClick( " + View.BusinessViewID + " ); return false;'><img src=images/icons/hyperRemoveSmall.gif width=17 height=16 border=0 alt='Remove'></a></td>";
 				sViews += "</tr>";
 			}

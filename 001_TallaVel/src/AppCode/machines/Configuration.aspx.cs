@@ -40,7 +40,7 @@ public class machines_Configuration : System.Web.UI.Page
 
         Data.PushCommand( new WorkerCommand( WorkerCommandCode.DiscoverServer, serverName ) );
 
-        divServerName.InnerHtml = "Machine: " + serverName;
+        divServerName.InnerHtml = "Machine: " + HttpUtility.HtmlEncode( serverName );
 
         WindowsImpersonationContext ImpoContext = null;
         IntPtr Token = IntPtr.Zero;

@@ -23,7 +23,7 @@ public class servers_Status : System.Web.UI.Page
         string ServerName = Request.QueryString[ "ServerName" ];
         VirtualServer Server = Data.GetServerInfo( ServerName );
 
-        divServerName.InnerHtml = "Server: " + ServerName;
+        divServerName.InnerHtml = "Server: " + HttpUtility.HtmlEncode( ServerName );
 
         Data.PushCommand( new WorkerCommand( WorkerCommandCode.DiscoverServer, ServerName ) );
 
@@ -53,7 +53,7 @@ public class servers_Status : System.Web.UI.Page
                 }
 
                 Machines.InnerHtml += "<tr class='machine'><td>" + 
-                    Machine.Name + "</td><td class='status'><img src='images/icons/" +
+                    HttpUtility.HtmlEncode( Machine.Name ) + "</td><td class='status'><img src='images/icons/" +
                     Data.MachineStateToString( Machine.State ).Replace( " ", "" ) +
                     "32.png' title='" +
                     Data.MachineStateToString( Machine.State ) +
@@ -120,7 +120,7 @@ public class servers_Status : System.Web.UI.Page
                 }
                 imgName = @"<img src=images/icons/" + imgName + @" border=0  class=png_trans  width=24 height=24>";
 
-                ServerEvents.InnerHtml += "<tr><td style='text-align: center; vertical-align: middle;'>" + imgName + "</td><td>" + Event.Date.ToString() + "</td><td>" + Event.Message + "</td></tr>";
+                ServerEvents.InnerHtml += "<tr><td style='text-align: center; vertical-align: middle;'>" + imgName + "</td><td>" + Event.Date.ToString() + "</td><td>" + HttpUtility.HtmlEncode( Event.Message ) + "</td></tr>";
             }
             ServerEvents.InnerHtml += "</table>";
         }

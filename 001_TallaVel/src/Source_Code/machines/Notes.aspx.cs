@@ -16,14 +16,14 @@ public partial class machines_Notes : System.Web.UI.Page
 		{
 			string serverName = Request.QueryString["Server"];
 			string configID = Request.QueryString["ConfigID"];
-			spnServer.InnerHtml = serverName;
+			spnServer.InnerHtml = HttpUtility.HtmlEncode( serverName );
 			VirtualMachine vm = Data.GetMachineInfo( serverName, configID );
-			spnMachine.InnerHtml = vm.Name;
-			txtNotesValue.Text = vm.Notes;
+			spnMachine.InnerHtml = HttpUtility.HtmlEncode( vm.Name );
+			txtNotesValue.Text = HttpUtility.HtmlEncode( vm.Notes );
 		}
 		catch( Exception ex )
 		{
-			PageError.Text = ex.Message;
+			PageError.Text = HttpUtility.HtmlEncode( ex.Message );
 		}
     }
 }

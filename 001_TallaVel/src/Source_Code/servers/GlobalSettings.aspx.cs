@@ -17,7 +17,7 @@ public partial class servers_GlobalSettings : System.Web.UI.Page
         ISOPath.Value = settings.ISOPath;
         LibPath.Value = settings.LibPath;
 
-        string[] LibDirs = Directory.GetDirectories( settings.LibPath );
+        string[] LibDirs = Directory.Exists( settings.LibPath ) ? Directory.GetDirectories( settings.LibPath ) : new string[0];
         if( LibDirs.Length == 0 )
             LibImages.Text = "No images in library";
         else
@@ -37,9 +37,9 @@ public partial class servers_GlobalSettings : System.Web.UI.Page
 
                 output +=
                     "<tr>" +
-                        "<td>" + Dir + "</a></td>" +
+                        "<td>" + HttpUtility.HtmlEncode( Dir ) + "</a></td>" +
                         "<td>" + state + "</td>" +
-                        "<td><a href=# onclick=\"deleteLibraryImageClick( '" + Path.GetFileName(Dir) + "' ); return false;\"><img src=images/icons/hyperRemoveSmall.gif width=17 height=16 border=0 alt='Remove'></a></td>" +
+                        "<td><a href=# onclick=\"deleteLibraryImageClick( '" + HttpUtility.HtmlAttributeEncode( HttpUtility.JavaScriptStringEncode( Path.GetFileName(Dir) ) ) + "' ); return false;\"><img src=images/icons/hyperRemoveSmall.gif width=17 height=16 border=0 alt='Remove'></a></td>" +
                     "</tr>";
             }
             output += "</table>";

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Data.OleDb;
 using System.Data;
+using System.Runtime.CompilerServices;
 
 using Hyper;
 
@@ -31,6 +32,7 @@ namespace Hyper
 		/// <summary class="method">
 		/// Initializes the connection to the TallaVel database.
 		/// </summary>
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public static void Init()
 		{
 			//
@@ -69,6 +71,7 @@ namespace Hyper
 		/// Creates a result set that can be saved to the database.
 		/// </summary>
 		/// <param name="sql">The select statement</param> 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public static OleDbDataAdapter GetDataAdapter(String sql)
 		{
 			OleDbDataAdapter adapter = new OleDbDataAdapter(sql, Connection);
@@ -89,6 +92,7 @@ namespace Hyper
 		/// Loads a result set from the database.
 		/// </summary>
 		/// <param name="sql">The select statement</param> 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public static Query GetQuery(String sql)
 		{
 			Query query = new Query();
@@ -116,6 +120,7 @@ namespace Hyper
 		/// Executes and opens a query without adjusting the results.  Useful for getScalar() functionality.
 		/// </summary>
 		/// <param name="sql">The select statement</param> 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public static OleDbDataReader OpenQuery(String sql)
 		{
 			OleDbCommand command = new OleDbCommand(sql, Database.Connection);
@@ -126,6 +131,7 @@ namespace Hyper
 		/// Executes a query without returning results.
 		/// </summary>
 		/// <param name="sql">The select statement</param> 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public static int Execute(String sql)
 		{
 			OleDbCommand command = new OleDbCommand(sql, Database.Connection);
@@ -136,6 +142,7 @@ namespace Hyper
 		/// Loads a string parameter from the database by name.
 		/// </summary>
 		/// <param name="Name">The parameter name</param> 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public static String LoadParam(String Name)
 		{
 			Log.Add("loading DB Param: " + Name);
@@ -173,6 +180,7 @@ namespace Hyper
 		/// </summary>
 		/// <param name="Name">The parameter name</param> 
 		/// <param name="Value">The parameter value</param> 
+		[MethodImpl(MethodImplOptions.Synchronized)]
 		public static void SaveParam(String Name, String Value)
 		{
 			Log.Add("saving DB Param: " + Name + " = " + Value);

@@ -58,6 +58,7 @@ namespace Hyper.TallaVel
 			Original.History.CopyTo(History, 0);
 			LastValueDate = Original.LastValueDate;
 			Scale = Original.Scale;
+			Mode = Original.Mode;
 		}
 
 		/// <summary class="method">

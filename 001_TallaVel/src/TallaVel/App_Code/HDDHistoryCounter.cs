@@ -7,8 +7,8 @@ using Microsoft.VirtualServer.Interop;
 namespace Hyper.TallaVel
 {
 	/// <summary class="type">
-	/// Space of a host drive: Graph holds the megabytes used by other files, MachineGraph the megabytes
-	/// used by the files of the server's virtual machines.
+	/// Space of a drive of this machine, the host: Graph holds the megabytes used by other files,
+	/// MachineGraph the megabytes used by the files of the server's virtual machines.
 	/// </summary>
 	public class HDDHistoryCounter : HistoryCounter
 	{

@@ -187,8 +187,8 @@ namespace Hyper.TallaVel
 
 
 		/// <summary class="method">
-		/// Creates the counters of the host: processor, memory, the Virtual Server process and the drives.
-		/// A counter that has no source on the host is left out.
+		/// Creates the counters of the host: processor, memory and, when the host is this machine, the
+		/// Virtual Server process and the drives. A counter that has no source on the host is left out.
 		/// </summary>
 		private void CreateServerCounters()
 		{
@@ -222,16 +222,20 @@ namespace Hyper.TallaVel
 				Log.Add("ERROR: performance counters of " + Host + " not available: " + e.Message);
 			}
 
-			try
+			// Free space and file sizes are read from this machine's file system
+			if (CounterMachine == ".")
 			{
-				foreach (Object Drive in (Object[]) Connection.HostInfo.HostDrives)
+				try
 				{
-					AddCounter(NewCounters, "HDD_" + Drive, new HDDHistoryCounter(Connection, Drive.ToString()));
+					foreach (Object Drive in (Object[]) Connection.HostInfo.HostDrives)
+					{
+						AddCounter(NewCounters, "HDD_" + Drive, new HDDHistoryCounter(Connection, Drive.ToString()));
+					}
 				}
-			}
-			catch (Exception e)
-			{
-				Log.Add("ERROR: drives of " + Host + " not available: " + e.Message);
+				catch (Exception e)
+				{
+					Log.Add("ERROR: drives of " + Host + " not available: " + e.Message);
+				}
 			}
 
 			SetCounters(NewCounters, "");

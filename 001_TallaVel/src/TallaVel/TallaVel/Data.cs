@@ -826,6 +826,10 @@ namespace Hyper.TallaVel {
 		private static void DeleteLibraryImage( WorkerCommand Command ) {
 			Log.Add( "DeleteLibraryImage: " + Command.ServerName );
 
+			string Name = Path.GetFileName( Command.ServerName );
+			if ( Name == "" || Name == "." || Name == ".." )
+				throw new Exception( "Invalid library image name: " + Command.ServerName );
+
 			Directory.Delete( Path.Combine( GlobalSettings.LibPath,
 				Path.GetFileName( Command.ServerName ) ), true );
 		}
@@ -1567,8 +1571,10 @@ namespace Hyper.TallaVel {
 
 		internal static void PushAllClientsResponse( ClientResponse Response, bool OneMessagePerClient ) {
 			Log.Add( "push all clients response: " + Response.Code + ", message: " + Response.Message );
-			foreach ( string ClientID in Clients.Keys ) {
-				PushClientResponse( new ClientResponse( ClientID, Response.Success, Response.Code, Response.Message, Response.Log ), OneMessagePerClient );
+			lock ( ClientResponses ) {
+				foreach ( string ClientID in Clients.Keys ) {
+					PushClientResponse( new ClientResponse( ClientID, Response.Success, Response.Code, Response.Message, Response.Log ), OneMessagePerClient );
+				}
 			}
 		}
 
@@ -1869,10 +1875,12 @@ namespace Hyper.TallaVel {
 					foreach ( IPAddress address in addresses ) {
 						Log.Add( "ip: " + address.ToString() );
 
-						foreach ( DictionaryEntry de in ServerConnections ) {
-							ServerConnection serverConnection = de.Value as ServerConnection;
-							if ( serverConnection.IPAddresses.Contains( address.ToString() ) )
-								throw new Exception( "You are already connected to this Server under other server name: '" + serverConnection.Host + "'. Remove one of duplicated server names." );
+						lock ( Servers ) {
+							foreach ( DictionaryEntry de in ServerConnections ) {
+								ServerConnection serverConnection = de.Value as ServerConnection;
+								if ( serverConnection.IPAddresses.Contains( address.ToString() ) )
+									throw new Exception( "You are already connected to this Server under other server name: '" + serverConnection.Host + "'. Remove one of duplicated server names." );
+							}
 						}
 					}
 
@@ -1913,7 +1921,9 @@ namespace Hyper.TallaVel {
 				// Add to list if connected
 				if ( connection != null ) {
 					Log.Add( "store server connection in cache" );
-					ServerConnections[host] = connection;
+					lock ( Servers ) {
+						ServerConnections[host] = connection;
+					}
 				}
 				
 			} else {
@@ -1931,7 +1941,9 @@ namespace Hyper.TallaVel {
 
 						// Remove broken connection
 						Log.Add( "failed to update server tasks: " + e.Message );
-						ServerConnections.Remove( host );
+						lock ( Servers ) {
+							ServerConnections.Remove( host );
+						}
 						connection = null;
 
 						if ( Thread.CurrentThread.ThreadState == System.Threading.ThreadState.Running ) {
@@ -2369,6 +2381,8 @@ namespace Hyper.TallaVel {
 				Log.Add( "delete server " + ServerName );
 
 				VirtualServer Server = Servers[ServerName];
+				if ( Server == null )
+					throw new Exception( "Server '" + ServerName + "' not found" );
 				
 				StopBackgroundThreads();
 

@@ -136,6 +136,7 @@ namespace Hyper.TallaVel
 			{
 				Log.Add( "error: " + e.Message );
 				Data.PushClientResponse( new ClientResponse( Command.ClientID, false, ClientResponseCode.Error, e.Message, "", "" ) );
+				return;
 			}
 			finally
 			{
