@@ -5,7 +5,7 @@ namespace Microsoft.VirtualServer.Interop {
   
   [System.Runtime.InteropServices.ComImportAttribute()]
   [System.Runtime.InteropServices.GuidAttribute("DDE45EFD-EF3A-4923-951B-A3F7FF963F07")]
-  [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsDual)]
+  [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
   [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(4176)))]
   public interface IVMHardDisk {
     

@@ -4,7 +4,7 @@ namespace Microsoft.VirtualServer.Interop {
   
   [System.Runtime.InteropServices.ComImportAttribute()]
   [System.Runtime.InteropServices.GuidAttribute("D4454260-B414-4CE3-BF8D-E516E21A3133")]
-  [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsDual)]
+  [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
   [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(4176)))]
   public interface IVMHardDiskConnection {
     

@@ -4,7 +4,7 @@ namespace Microsoft.VirtualServer.Interop {
   
   [System.Runtime.InteropServices.ComImportAttribute()]
   [System.Runtime.InteropServices.GuidAttribute("D26FDA0B-8C65-42B6-84D3-B8B0620BF54B")]
-  [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsDual)]
+  [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
   [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(4176)))]
   public interface IVMHostInfo {
     

@@ -5,6 +5,7 @@ namespace Microsoft.VirtualServer.Interop {
     
     [ComImport]
     [GuidAttribute("99270FAB-AE98-49A0-93F5-B6BA96C82B93")]
+    [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeLibTypeAttribute(((short)(4176)))]
     public interface IVMAccessRights {
         

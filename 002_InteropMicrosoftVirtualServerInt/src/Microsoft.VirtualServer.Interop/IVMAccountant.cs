@@ -5,6 +5,7 @@ namespace Microsoft.VirtualServer.Interop {
     
     [ComImport]
     [GuidAttribute("87694FFE-70CA-4487-855D-392A37FAFBF0")]
+    [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeLibTypeAttribute(((short)(4176)))]
     public interface IVMAccountant {
         

@@ -5,6 +5,7 @@ namespace Microsoft.VirtualServer.Interop {
     
     [ComImport]
     [GuidAttribute("69F67A7A-075A-4C70-AC06-9CFD77C20C2E")]
+    [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeLibTypeAttribute(((short)(4176)))]
     public interface IVMDVDDrive {
         

@@ -5,6 +5,7 @@ namespace Microsoft.VirtualServer.Interop {
     
     [ComImport]
     [GuidAttribute("457FC517-0997-49B5-99E9-17155E91A288")]
+    [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeLibTypeAttribute(((short)(4176)))]
     public interface IVMDisplay {
         

@@ -6,6 +6,7 @@ namespace Microsoft.VirtualServer.Interop {
     
     [ComImport]
     [GuidAttribute("DFF3A5A1-A687-475F-B040-5C49CFCF4694")]
+    [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
     [DefaultMemberAttribute("Name")]
     [TypeLibTypeAttribute(((short)(4176)))]
     public interface IVMVirtualMachine {

@@ -5,6 +5,7 @@ namespace Microsoft.VirtualServer.Interop {
     
     [ComImport]
     [GuidAttribute("DA95E811-078B-4F87-8D16-8BB7FA5AEF58")]
+    [InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch)]
     [TypeLibTypeAttribute(((short)(4176)))]
     public interface IVMVirtualNetwork {
         

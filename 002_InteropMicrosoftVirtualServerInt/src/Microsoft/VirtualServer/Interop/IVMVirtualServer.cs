@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 namespace Microsoft.VirtualServer.Interop {
-	[ComImport, Guid("D1E64C50-A25D-450F-BE0B-9CA5A354CFF4"), TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable)]
+	[ComImport, Guid("D1E64C50-A25D-450F-BE0B-9CA5A354CFF4"), TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FDispatchable), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface IVMVirtualServer {
 		[DispId(0x60020002)]
 		string Version { [return: MarshalAs(UnmanagedType.BStr)] get; }
