@@ -830,8 +830,7 @@ namespace Hyper.TallaVel {
 			if ( Name == "" || Name == "." || Name == ".." )
 				throw new Exception( "Invalid library image name: " + Command.ServerName );
 
-			Directory.Delete( Path.Combine( GlobalSettings.LibPath,
-				Path.GetFileName( Command.ServerName ) ), true );
+			Directory.Delete( Path.Combine( GlobalSettings.LibPath, Name ), true );
 		}
 
 		private static void CreateLibraryImage( WorkerCommand Command ) {
