@@ -41,7 +41,7 @@ public class Connect : System.Web.UI.Page
 
                 // URL path, physical file path
                 Data.VirtualPath = VPath;
-                Data.PhysicalPath = Path.GetFullPath( PPath );
+                Data.PhysicalPath = PPath;
 
                 // Start the main loading procedure
                 Data.Init();

@@ -225,7 +225,7 @@ public class DefaultMaster : System.Web.UI.MasterPage
 	protected void Page_Load(object sender, EventArgs e)
 	{
 		Log.Add("============== page load ==================");
-		version.Text = "1.4." + 6643;
+		version.Text = Data.CurrentVersion + "." + Data.CurrentBuild;
 		
 		Session["test"] = "hello";
 		Log.Add("client id: " + Session.SessionID);
@@ -394,8 +394,7 @@ public class DefaultMaster : System.Web.UI.MasterPage
 	{
 		Log.Add("create machine menu for " + Machine.Name + " machine, state " + Machine.State, 6);
 		// Get machine image depending on machine state
-		string MachineClass = "hyperOnSmall";
-		MachineClass = "hyper" + Data.MachineStateToString( Machine.State ).Replace(" ", "") + "Small";
+		string MachineClass = "hyper" + Data.MachineStateToString( Machine.State ).Replace(" ", "") + "Small";
 		MenuItem[] MachineMenu; 
 		bool HaveVMRC = ( Machine.State == VMVMState.vmVMState_Running || Machine.State == VMVMState.vmVMState_Saved || Machine.State == VMVMState.vmVMState_Paused );
 		string FormattedNotes;
@@ -532,8 +531,8 @@ public class DefaultMaster : System.Web.UI.MasterPage
 		try
 		{
 			WindowsImpersonationContext Impersonation = null;
-			IntPtr ParentToken = IntPtr.Zero;
-			Data.Impersonate( ServerName, ref Impersonation, ref ParentToken );
+			IntPtr Token = IntPtr.Zero;
+			Data.Impersonate( ServerName, ref Impersonation, ref Token );
 			try
 			{
 				IVMVirtualServer Server = Data.GetServerConnection( ServerName );
@@ -542,7 +541,7 @@ public class DefaultMaster : System.Web.UI.MasterPage
 			}
 			finally
 			{
-				Data.StopImpersonating( ref Impersonation, ref ParentToken );				
+				Data.StopImpersonating( ref Impersonation, ref Token );				
 			}
 		}
 		catch (Exception E)
@@ -577,8 +576,8 @@ public class DefaultMaster : System.Web.UI.MasterPage
 		try
 		{
 			WindowsImpersonationContext Impersonation = null;
-			IntPtr ParentToken = IntPtr.Zero;
-			Data.Impersonate( ServerName, ref Impersonation, ref ParentToken );
+			IntPtr Token = IntPtr.Zero;
+			Data.Impersonate( ServerName, ref Impersonation, ref Token );
 			try
 			{
 				IVMVirtualServer Server = Data.GetServerConnection( ServerName );
@@ -598,7 +597,7 @@ public class DefaultMaster : System.Web.UI.MasterPage
 			}
 			finally
 			{
-				Data.StopImpersonating( ref Impersonation, ref ParentToken );				
+				Data.StopImpersonating( ref Impersonation, ref Token );				
 			}
 		}
 		catch (Exception E)

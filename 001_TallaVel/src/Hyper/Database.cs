@@ -165,7 +165,7 @@ namespace Hyper
 			}
 			else
 			{
-				Value = Convert.ToString(query.GetString(0));
+				Value = query.GetString(0);
 			}
 			
 			Log.Add("loaded DB Param: " + Name + " = " + Value);

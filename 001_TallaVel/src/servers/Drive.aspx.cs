@@ -22,14 +22,13 @@ public class Drive : System.Web.UI.Page
 {
    protected void Page_Load( object sender, System.EventArgs e )
    {
-		Assembly Assembly = Assembly.GetExecutingAssembly();
 		Bitmap image;
-		bool bFound = false;
-      HDDHistoryCounter Counter = Data.GetServerCounter( Request.QueryString["ServerName"], "HDD_" + Request.QueryString["Drive"], ref bFound ) as HDDHistoryCounter;
+		bool Ready = false;
+      HDDHistoryCounter Counter = Data.GetServerCounter( Request.QueryString["ServerName"], "HDD_" + Request.QueryString["Drive"], ref Ready ) as HDDHistoryCounter;
 
 		if (Counter == null)
       {
-         image = new Bitmap(37,228);
+         image = new Bitmap(Data.StackChartWidth,Data.StackChartHeight);
             
          Graphics g = Graphics.FromImage (image);
          g.TextRenderingHint = TextRenderingHint.AntiAlias;

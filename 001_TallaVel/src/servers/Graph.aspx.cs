@@ -13,23 +13,23 @@ public partial class servers_graph : System.Web.UI.Page
 {
     protected void Page_Load(object sender, EventArgs e)
     {
-        bool LongTime = false;
+        bool Ready = false;
         HistoryCounter counter = Data.GetServerCounter(
             Request.QueryString["ServerName"],
             Request.QueryString["Source"],
-            ref LongTime);
+            ref Ready);
 
         int width;
         int height;
         if (Request.QueryString["Size"] == "Big")
         {
-            width = 207;
-            height = 60;
+            width = Data.BigGraphWidth;
+            height = Data.BigGraphHeight;
         }
         else
         {
-            width = 128;
-            height = 46;
+            width = Data.SmallGraphWidth;
+            height = Data.SmallGraphHeight;
         }
 
 

@@ -157,8 +157,7 @@ namespace Hyper.TallaVel {
 					out token );
 
 				if ( Result == true ) {
-					WindowsIdentity wi = new WindowsIdentity( token );
-					Context = wi.Impersonate();
+					Context = new WindowsIdentity( token ).Impersonate();
 					Log.Add( "impersonated as " + WindowsIdentity.GetCurrent().Name , 8 );
 				} else {
 					// Retrieve the Windows Error and create an Exception.
@@ -312,7 +311,7 @@ namespace Hyper.TallaVel {
 
 			if ( DatabaseVersion < 8 ) {
 				Log.Add( "upgrade to version 8" );
-				Database.Execute( "insert into Param( Name, Value ) values( 'WriteCheck', '" + ( 1 ).ToString() + "' )" );
+				Database.Execute( "insert into Param( Name, Value ) values( 'WriteCheck', '1' )" );
 				Database.Execute( "update Param set Value = '8' where Name = 'DatabaseVersion'" );
 			}
 
@@ -614,11 +613,11 @@ namespace Hyper.TallaVel {
 
 		// Find command in queue
 
-		private static WorkerCommand FindCommand( WorkerCommandCode CommandCode, string ServerName, string MachineName ) {
+		private static WorkerCommand FindCommand( WorkerCommandCode CommandCode, string ServerName, string ConfigID ) {
 			foreach ( WorkerCommand Command in WorkerCommands ) {
 				if ( Command.CommandCode == CommandCode &&
 						Command.ServerName == ServerName &&
-						Command.ConfigID == MachineName )
+						Command.ConfigID == ConfigID )
 					return Command;
 			}
 			return null;
@@ -2144,9 +2143,7 @@ namespace Hyper.TallaVel {
 				if ( Machine == null )
 					throw new Exception( "Machine not found" );
 
-				VirtualMachine Info = new VirtualMachine( Machine );
-				
-				return Info;
+				return new VirtualMachine( Machine );
 			}
 		}
 
@@ -2606,19 +2603,19 @@ namespace Hyper.TallaVel {
 
 					foreach ( SearchResult result in resultCollection ) {
 						ResultPropertyCollection propertyCollection = result.Properties;
-						foreach ( object serverName in propertyCollection["serviceprincipalname"] ) {
-							string x = serverName.ToString();
-							if ( x.StartsWith( "vssrvc/" ) ) {
-								string serverName2 = x.Substring( 7 );
-								log += "server found: " + serverName2 + "\n";
+						foreach ( object principalName in propertyCollection["serviceprincipalname"] ) {
+							string principal = principalName.ToString();
+							if ( principal.StartsWith( "vssrvc/" ) ) {
+								string serverName = principal.Substring( 7 );
+								log += "server found: " + serverName + "\n";
 
 								// Don't show registered servers
-								if ( Servers[serverName2] == null ) {
+								if ( Servers[serverName] == null ) {
 									log += "server marked for addition\n";
 
 									List += "<tr>" +
-										"<td><input type=checkbox name=Server" + count + " value='" + serverName2 + "'></td>" +
-										"<td>" + serverName2 + "</td>" +
+										"<td><input type=checkbox name=Server" + count + " value='" + serverName + "'></td>" +
+										"<td>" + serverName + "</td>" +
 										"<td>" + result.Path.Substring( ActiveDirectory.Length + 1 ) + "</td>" +
 										"</tr>";
 
@@ -2852,7 +2849,7 @@ namespace Hyper.TallaVel {
 										VirtualMachine.Name, 
 										VirtualMachine.State,
 										VirtualMachine.Notes, 
-										Convert.ToInt32( VirtualMachine.Undoable ) == 1, 
+										VirtualMachine.Undoable, 
 										GlobalSettings.ISOPath, 
 										VirtualMachine.Accountant.UpTime, 
 										VirtualMachine.Memory

@@ -20,7 +20,7 @@ namespace Hyper
 		
 			public override int GetCurrentValue()
 			{
-				return Convert.ToInt32(Convert.ToDouble(Counter.NextValue())/Convert.ToInt32(Machine.Memory)*100);
+				return Convert.ToInt32(Convert.ToDouble(Counter.NextValue())/Machine.Memory*100);
 			}
 		}
 

@@ -27,18 +27,15 @@ namespace Hyper.TallaVel
 
 		public Microsoft.VirtualServer.Interop.VMVirtualServerClass GetVMVirtualServerClass( string server ) /// returns Microsoft.VirtualServer.Interop.VMVirtualServerClass class 
 		{
-			Microsoft.VirtualServer.Interop.VMVirtualServerClass vmVirtualServer;
 			System.Type vmVirtualServerType = typeof( Microsoft.VirtualServer.Interop.VMVirtualServerClass );
 			System.Type vmVirtualServerRemote = System.Type.GetTypeFromCLSID( vmVirtualServerType.GUID, server, true );
 			object vmVirtualServerRemoteInstance = Activator.CreateInstance( vmVirtualServerRemote );
-			vmVirtualServer = (Microsoft.VirtualServer.Interop.VMVirtualServerClass)System.Runtime.InteropServices.Marshal.CreateWrapperOfType( vmVirtualServerRemoteInstance, vmVirtualServerType );
-			return vmVirtualServer;
+			return (Microsoft.VirtualServer.Interop.VMVirtualServerClass)System.Runtime.InteropServices.Marshal.CreateWrapperOfType( vmVirtualServerRemoteInstance, vmVirtualServerType );
 		}
 
 		public Microsoft.VirtualServer.Interop.VMVirtualServerClass GetVMVirtualServerClass() /// returns Microsoft.VirtualServer.Interop.VMVirtualServerClass class 
 		{
-			Microsoft.VirtualServer.Interop.VMVirtualServerClass vmVirtualServer = new Microsoft.VirtualServer.Interop.VMVirtualServerClass();
-			return vmVirtualServer;
+			return new Microsoft.VirtualServer.Interop.VMVirtualServerClass();
 		}
 	}
 }

@@ -113,7 +113,6 @@ namespace Hyper.TallaVel
 
 				// Copying .vmc file
 				Log.Add( "copying config" );
-				string VMCName = Path.GetFileNameWithoutExtension( VM.File );
 				File.Copy( VM.File, Path.Combine( LibImageFolder, VM.Name + ".vmc" ) );
 
 

@@ -118,7 +118,7 @@ namespace Hyper.TallaVel
 			}
 			else
 			{
-				Thumbnail = new Bitmap( (System.Drawing.Image) Original.Thumbnail );
+				Thumbnail = new Bitmap( Original.Thumbnail );
 			}
 
 			LastTaskID = Original.LastTaskID;
