@@ -9,7 +9,7 @@ using Xunit;
 
 namespace TallaVel.Tests
 {
-	// One test for each job of JOBS.md, driven as a user's clicks drive it.
+	// One test for each job the console offers, driven as a user's clicks drive it.
 	[Collection("Site")]
 	public class JobTests
 	{
@@ -38,7 +38,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job01_StartAndInitialise()
+		public void StartAndInitialise()
 		{
 			Assert.Contains("document.location.href=\"default.aspx\"", new Client(Site, false).Get("Connect.aspx"));
 			string log = Site.LogText();
@@ -47,7 +47,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job02_MainWindow()
+		public void MainWindow()
 		{
 			string page = Browser.Get("default.aspx");
 			Assert.Contains("1.4.6643", page);
@@ -68,7 +68,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job03_GlobalSettings()
+		public void GlobalSettings()
 		{
 			string iso2 = Path.Combine(Site.Data, "iso2");
 			Directory.CreateDirectory(iso2);
@@ -97,7 +97,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job04_LicenceCheck()
+		public void LicenceCheck()
 		{
 			Assert.Contains("No license", Browser.Content("servers/GlobalSettings.aspx"));
 			Assert.Contains("No license", Browser.Content("machines/Info.aspx" + Machine(Fixture.Running)));
@@ -105,7 +105,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job05_UpdateCheck()
+		public void UpdateCheck()
 		{
 			Dictionary<string, object> result = Browser.Result("CheckUpdate", "Interactive", true);
 			Assert.Equal("Failure", result["Code"]);
@@ -114,7 +114,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job06_DiscoverServer()
+		public void DiscoverServer()
 		{
 			Browser.Result("Discover", "Server", Host);
 			Dictionary<string, object> message = Browser.WaitFor("Message", "Virtual Server information updated");
@@ -127,7 +127,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job08_ListAndRemoveServers()
+		public void ListAndRemoveServers()
 		{
 			string page = Browser.Content("servers/List.aspx");
 			Assert.Contains("retired.example", page);
@@ -139,7 +139,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job09_ServerStatus()
+		public void ServerStatus()
 		{
 			string page = Browser.Content("servers/Status.aspx?ServerName=" + Host);
 			Assert.Contains("<tr class='machine'><td>Running</td>", page);
@@ -154,7 +154,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job10_ServerOptions()
+		public void ServerOptions()
 		{
 			string iso3 = Path.Combine(Site.Data, "iso3");
 			Directory.CreateDirectory(iso3);
@@ -168,7 +168,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job11_ServerAccount()
+		public void ServerAccount()
 		{
 			Browser.Command("SetServerAccount", "Server", Host, "Login", Environment.UserName, "Domain", "local", "Password", "pw");
 			Assert.Equal(Environment.UserName, Site.Sql("select Login from Server where ServerID = " + Fixture.ServerID));
@@ -182,7 +182,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job12_ReconnectOrDeleteServer()
+		public void ReconnectOrDeleteServer()
 		{
 			Browser.Command("RegisterServer", "Server", "denied.example", "ConnectError", "Error 80070005");
 			Assert.Contains("Unable to connect to denied.example. Access Denied.", Browser.Content("servers/Reconnect.aspx?Server=denied.example"));
@@ -195,7 +195,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job13_RefreshServers()
+		public void RefreshServers()
 		{
 			Browser.Command("DiscoverServers");
 			Browser.Command("RefreshServer", "Server", Host);
@@ -204,7 +204,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job14_RemoteControl()
+		public void RemoteControl()
 		{
 			Assert.Contains("enableVMRC( '" + Host + "' )", Browser.Content("servers/RemoteControl.aspx?ServerName=" + Host));
 			Assert.Equal("VMRC", Browser.Call("CanRemoteControlServer", "ServerName", Host));
@@ -214,7 +214,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job15_ServerScripts()
+		public void ServerScripts()
 		{
 			Assert.Contains("Machine: " + Host, Browser.Content("machines/Configuration.aspx?ServerName=" + Host + "&ConfigID=" + Esc(Fixture.Running)));
 			Assert.True((bool) Browser.Result("SaveEnabled", "ServerName", Host, "VSScriptsEnabled", true, "VMScriptsEnabled", false)["Success"]);
@@ -232,7 +232,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job16_MachineInfo()
+		public void MachineInfo()
 		{
 			string page = Browser.Content("machines/Info.aspx" + Machine(Fixture.Running));
 			Assert.Contains("Server: " + Host, page);
@@ -242,7 +242,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job17_MachinePower()
+		public void MachinePower()
 		{
 			Assert.Contains("Turn On", Browser.Content("machines/PowerOptions.aspx" + Machine(Fixture.Power)));
 			Assert.Equal("True", Browser.Command("ChangeMachineState", "ServerName", Host, "MachineName", Fixture.Power, "NewState", "Running")["Log"]);
@@ -255,7 +255,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job18_MachineNotes()
+		public void MachineNotes()
 		{
 			Browser.Command("SetMachineNotes", "ServerName", Host, "MachineName", Fixture.Notes, "Notes", "  first line\nsecond line  ");
 			Assert.Contains("<notes>first line\nsecond line</notes>", Site.MachineFile("Notes"));
@@ -267,7 +267,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job19_MachineMedia()
+		public void MachineMedia()
 		{
 			string image = Path.Combine(Site.Iso, "test.iso");
 			Assert.Contains("test.iso", Browser.Get("machines/MediaOptions.aspx" + Machine(Fixture.Media)));
@@ -282,7 +282,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job20_UndoDisksAction()
+		public void UndoDisksAction()
 		{
 			Browser.Result("SetUndoAction", "ServerName", Host, "ConfigID", Fixture.Undo, "Action", "Commit");
 			Browser.WaitFor("CommandComplete", "");
@@ -290,7 +290,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job21_Thumbnails()
+		public void Thumbnails()
 		{
 			Color pixel = Color.Black;
 			for (int i = 0; i < 30 && pixel.R + pixel.G + pixel.B < 60; i++)
@@ -308,7 +308,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job24_VMViews()
+		public void VMViews()
 		{
 			string running = Site.Sql("select VirtualMachineID from VirtualMachine where ConfigID = '" + Fixture.Running + "'").ToString();
 			string notes = Site.Sql("select VirtualMachineID from VirtualMachine where ConfigID = '" + Fixture.Notes + "'").ToString();
@@ -329,7 +329,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job25_LibraryImages()
+		public void LibraryImages()
 		{
 			string folder = Path.Combine(Site.Data, "library/Library");
 			Browser.Result("DeleteLibraryImage", "Image", "");
@@ -345,7 +345,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job26_WorkerStatistics()
+		public void WorkerStatistics()
 		{
 			Browser.Command("RefreshServer", "Server", Host);
 			string page = Browser.Get("info/workerStats.aspx");
@@ -357,7 +357,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job28_HostEvents()
+		public void HostEvents()
 		{
 			Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Site.EventLogFolder);
 			if (!EventLog.SourceExists("Virtual Server"))

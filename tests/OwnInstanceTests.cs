@@ -5,7 +5,7 @@ using Xunit;
 
 namespace TallaVel.Tests
 {
-	// Job 7 against an LDAP directory.
+	// Domain discovery against an LDAP directory.
 	[Collection("Site")]
 	public class DomainJobTests : IClassFixture<Ldap>
 	{
@@ -17,7 +17,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job07_DiscoverDomain()
+		public void DiscoverDomain()
 		{
 			Client browser = new Client(Site);
 			browser.Result("DiscoverDomain", "Domain", Ldap.Address);
@@ -57,7 +57,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job27_ClearDatabase()
+		public void ClearDatabase()
 		{
 			Browser.Command("RegisterServer", "Server", "gone.example", "ConnectError", "");
 			Browser.Command("UpdateView", "ViewID", 0, "ViewName", "Gone", "Machines", "");
@@ -121,7 +121,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job22_CreateMachine()
+		public void CreateMachine()
 		{
 			Assert.Contains("Internal Network", Browser.Content("machines/createNew.aspx?ServerName=" + Host));
 			Dictionary<string, object> info = new Dictionary<string, object>();
@@ -142,7 +142,7 @@ namespace TallaVel.Tests
 		}
 
 		[Fact]
-		public void Job23_DeleteMachine()
+		public void DeleteMachine()
 		{
 			Browser.Command("DeleteMachine", "ServerName", Host, "ConfigID", Remove);
 			Browser.WaitFor("UpdateMenu", "vs_" + ServerID);
